@@ -32,6 +32,8 @@ namespace Subassembly
 
 			if (!File.Exists(proxyDllFile))
 			{
+				if (!File.Exists(templateFile))
+					return;
 				mustCompileProxyDllFile = true;
 			}
 			else if (File.Exists(templateFile))
@@ -45,10 +47,6 @@ namespace Subassembly
 				{
 					mustCompileProxyDllFile = true;
 				}
-			}
-			else
-			{
-				return;
 			}
 
 			if (mustCompileProxyDllFile)

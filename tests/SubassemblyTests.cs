@@ -58,6 +58,10 @@ namespace Tests
 
 			File.SetLastWriteTime(Template, File.GetLastWriteTime(ProxyDll).AddSeconds(10));
 			Assert.Contains("Redraw" + Filled, Run().Output);
+
+			// Without the template the existing proxy is still loaded.
+			File.Delete(Template);
+			Assert.Contains("Redraw" + Filled, Run().Output);
 		}
 
 		[Fact]
