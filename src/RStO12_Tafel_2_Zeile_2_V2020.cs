@@ -22,12 +22,12 @@ namespace Subassembly
 		/// </summary>
 		static RStO12_Tafel_2_Zeile_2_V2020()
 		{
-			var executableName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			var proxyDllFile = Path.Combine(executableName, "1671793183e7477cbb8df84201f79d3b_Proxy.dll");
+			var assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			var proxyDllFile = Path.Combine(assemblyFolder, "1671793183e7477cbb8df84201f79d3b_Proxy.dll");
 			// The template is looked up beside the host executable, while the proxy DLL lives
 			// beside this assembly; the two folders can differ.
-			var exeName = Path.GetDirectoryName(Application.ExecutablePath);
-			var templateFile = Path.Combine(exeName, "ProxyDllTemplate.tpl");
+			var hostFolder = Path.GetDirectoryName(Application.ExecutablePath);
+			var templateFile = Path.Combine(hostFolder, "ProxyDllTemplate.tpl");
 			bool mustCompileProxyDllFile = false;
 
 			if (!File.Exists(proxyDllFile))
