@@ -56,10 +56,7 @@ namespace Subassembly
 				sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "1671793183e7477cbb8df84201f79d3b");
 				sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.613.0");
 				// Add reference assemblies here
-				string systemWindows = "System.Windows.Forms.dll";
-				string CSharpCompiler = "Microsoft.CSharp.dll";
-				string System = "System.dll";
-				string[] referenceAssemblies = { systemWindows, CSharpCompiler, System };
+				string[] referenceAssemblies = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 
 				// Deleting first means a failed compile leaves no stale DLL, so the next run
 				// retries compilation.
